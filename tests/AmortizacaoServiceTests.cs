@@ -62,6 +62,9 @@ namespace Amortizacoes.Tests
         }
 
         [Theory]
+        [InlineData("2020-02-15", 1200, 1, 100, "2021-01-31", 100)]
+        [InlineData("2020-06-01", 1200, 2, 50, "2022-05-31", 50)]
+        [InlineData("2020-03-15", 1200, 1, 100, "2021-02-28", 100)]
         [InlineData("2020-01-01", 1000, 3, 33.33, "2022-12-31", 27.70)] // 27.78 a month, the last absorbs -0.08
         [InlineData("2020-03-15", 1200, 5, 24, "2024-04-30", 24)]       // net reaches 0 before the end of life
         public void ScheduleEndsOnAMonthEndWithNetZero(string Data, int ValorBruto, int VidaUtil, double Taxa,
@@ -77,6 +80,7 @@ namespace Amortizacoes.Tests
 
         [Theory]
         [InlineData("2020-03-15", 5, 20, "2021-06-30", "2021-06-30", 880)]
+        [InlineData("2020-01-01", 1, 100, "2020-04-15", "2020-03-31", 900)] // a cut mid-month ends on the month end before it
         public void ScheduleIsCutAtDataFinalAmortizacao(string Data, int VidaUtil, int Taxa, string Corte, string UltimaData, int ValorLiquido)
         {
             var Lst = new AmortizacaoService().ProcessaAmortizacao(Ativo(Data, 1200, VidaUtil, Taxa), D(Corte));

@@ -75,12 +75,12 @@ namespace Amortizacoes.Services
 
             DateTime DataAurMenos1;
 
-            // A start that is not a month end counts its first month in full, so the last month is
-            // the one before. Example: 15 Mar 2020 over 5 years ends 28 Feb 2025, month 60 of the
+            // A start that is not a month end counts its first month in full, so the schedule ends on
+            // the last day of the month before. Example: 15 Mar 2020 over 5 years ends 28 Feb 2025, month 60 of the
             // schedule. The result is never earlier than the start.
             if (UltimaData.Day < Mes)
             {
-                DataAurMenos1 = new DateTime(UltimaData.Year, UltimaData.Month, Mes).AddMonths(-1);
+                DataAurMenos1 = new DateTime(UltimaData.Year, UltimaData.Month, 1).AddDays(-1);
                 if (DataAurMenos1 < Data)
                     DataAurMenos1 = Data;
 
@@ -93,7 +93,7 @@ namespace Amortizacoes.Services
             // Same one-month shift for the capped date returned as the schedule end.
             if (DataAux.Day < Mes)
             {
-                DataAurMenos1 = new DateTime(DataAux.Year, DataAux.Month, Mes).AddMonths(-1);
+                DataAurMenos1 = new DateTime(DataAux.Year, DataAux.Month, 1).AddDays(-1);
                 if (DataAurMenos1 < Data)
                     DataAurMenos1 = Data;
 

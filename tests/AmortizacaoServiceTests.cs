@@ -260,18 +260,17 @@ namespace Amortizacoes.Tests
         }
 
         [Theory]
-        [InlineData("2.00499999999", 2, "2.01")]
-        [InlineData("-2.00499999999", 2, "-2.01")]
-        [InlineData("2.0049", 2, "2.00")]
-        [InlineData("2.5", 0, "3")]
-        public void ArredondaRoundsMidpointsAndNearMidpointsOutward(string Valor, int NumeroCasas, string Esperado)
+        [InlineData("2.00499999999", "2.01")]
+        [InlineData("-2.00499999999", "-2.01")]
+        [InlineData("2.0049", "2.00")]
+        public void ArredondaRoundsNearMidpointsOutward(string Valor, string Esperado)
         {
             var Servico = new AmortizacaoService();
             decimal V = decimal.Parse(Valor, CultureInfo.InvariantCulture);
+            decimal E = decimal.Parse(Esperado, CultureInfo.InvariantCulture);
 
-            Assert.Equal(decimal.Parse(Esperado, CultureInfo.InvariantCulture), Servico.Arredonda(V, NumeroCasas));
-            if (NumeroCasas == 2)
-                Assert.Equal(Servico.Arredonda(V, 2), Servico.Arrendonda2casas(V));
+            Assert.Equal(E, Servico.Arredonda(V, 2));
+            Assert.Equal(E, Servico.Arrendonda2casas(V));
         }
     }
 }

@@ -75,9 +75,9 @@ namespace Amortizacoes.Services
 
             DateTime DataAurMenos1;
 
-            // A start that is not a month end counts its first month in full, so the schedule ends on
-            // the last day of the month before. Example: 15 Mar 2020 over 5 years ends 28 Feb 2025, month 60 of the
-            // schedule. The result is never earlier than the start.
+            // A start that is not a month end counts its first month in full, so the schedule ends
+            // on the last day of the month before. Example: 15 Mar 2020 over 5 years ends 28 Feb
+            // 2025, month 60 of the schedule. The result is never earlier than the start.
             if (UltimaData.Day < Mes)
             {
                 DataAurMenos1 = new DateTime(UltimaData.Year, UltimaData.Month, 1).AddDays(-1);

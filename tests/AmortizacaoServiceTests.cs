@@ -224,9 +224,10 @@ namespace Amortizacoes.Tests
         }
 
         [Theory]
-        [InlineData("2027-02-15", "2027-03-10", "2020-01-01 Aquisição 1200|2027-02-15 Amort. valor total 1200|2027-03-10 Abate 1200")]
-        [InlineData("2019-12-01", null, "2020-01-01 Aquisição 1200")] // before the acquisition: ignored
-        public void FullDepreciationRules(string DataAmortizTotal, string DataAbate, string Esperado)
+        [InlineData("2027-02-15", "2027-03-10", 0, "2020-01-01 Aquisição 1200|2027-02-15 Amort. valor total 1200|2027-03-10 Abate 1200")]
+        [InlineData("2027-03-10", "2027-03-10", 340, "2020-01-01 Aquisição 1200|2027-03-10 Abate 1200")] // on the write-off: ignored
+        [InlineData("2019-12-01", null, 0, "2020-01-01 Aquisição 1200")] // before the acquisition: ignored
+        public void FullDepreciationRules(string DataAmortizTotal, string DataAbate, int ValorLiquido, string Esperado)
         {
             Inventario Inv = Ativo10(DataAmortizTotal);
             if (DataAbate != null)
@@ -235,7 +236,7 @@ namespace Amortizacoes.Tests
             var Lst = new AmortizacaoService().ProcessaAmortizacao(Inv, SemCorte);
 
             Assert.Equal(Esperado, Visiveis(Lst));
-            Assert.Equal(0m, Lst.Last().ValorLiquido);
+            Assert.Equal((decimal)ValorLiquido, Lst.Last().ValorLiquido);
         }
 
         [Theory]

@@ -643,8 +643,8 @@ namespace Amortizacoes.Services
                 Lst = ProcessaAmortizacaoAlteracao(Inv, Lst, Alt, DataFinalAmortizacao, TemAbate);
             }
 
-            // A full-depreciation date before acquisition is ignored.
-            if ((TemAmortTotal) && (Inv.DataAmortizTotal >= Inv.Data))
+            // A full-depreciation date before acquisition, or on or after the write-off, is ignored.
+            if ((TemAmortTotal) && (Inv.DataAmortizTotal >= Inv.Data) && (!TemAbate || Inv.DataAmortizTotal < Inv.Abate.Data))
             {//amortizado totalmente
 
                 Amortizacao AmortUltAbate = null;

@@ -21,19 +21,19 @@ namespace Amortizacoes.Services
         //-------------------------------------------------------
         private DateTime GetProximaData(DateTime Data)
         {
-            // Mes is the number of days in the month. The result is always a month end: 15 Jan
-            // 2020 gives 31 Jan 2020, 31 Jan 2020 gives 29 Feb 2020, and 30 Apr gives 31 May.
-            int Mes = DateTime.DaysInMonth(Data.Year, Data.Month);
-            if (Data.Day < Mes)
-                return new DateTime(Data.Year, Data.Month, Mes);
+            // The result is always a month end: 15 Jan 2020 gives 31 Jan 2020, 31 Jan 2020 gives
+            // 29 Feb 2020, and 30 Apr gives 31 May.
+            int DiasMes = DateTime.DaysInMonth(Data.Year, Data.Month);
+            if (Data.Day < DiasMes)
+                return new DateTime(Data.Year, Data.Month, DiasMes);
             else
             {
                 DateTime DataAux = Data.AddMonths(1);
-                Mes = DateTime.DaysInMonth(DataAux.Year, DataAux.Month);
+                DiasMes = DateTime.DaysInMonth(DataAux.Year, DataAux.Month);
                 // AddMonths clamps to the shorter month, so a result already on its last day is
                 // returned unchanged.
-                if (DataAux.Day < Mes)
-                    return new DateTime(DataAux.Year, DataAux.Month, Mes);
+                if (DataAux.Day < DiasMes)
+                    return new DateTime(DataAux.Year, DataAux.Month, DiasMes);
                 else
                     return DataAux;
             }
@@ -71,33 +71,33 @@ namespace Amortizacoes.Services
             if (DataAux > DataFinalAmortizacao)
                 DataAux = DataFinalAmortizacao;
 
-            int Mes = DateTime.DaysInMonth(UltimaData.Year, UltimaData.Month);
+            int DiasMes = DateTime.DaysInMonth(UltimaData.Year, UltimaData.Month);
 
-            DateTime DataAurMenos1;
+            DateTime UltimoDiaMesAnterior;
 
             // A start that is not a month end counts its first month in full, so the schedule ends
             // on the last day of the month before. Example: 15 Mar 2020 over 5 years ends 28 Feb
             // 2025, month 60 of the schedule. The result is never earlier than the start.
-            if (UltimaData.Day < Mes)
+            if (UltimaData.Day < DiasMes)
             {
-                DataAurMenos1 = new DateTime(UltimaData.Year, UltimaData.Month, 1).AddDays(-1);
-                if (DataAurMenos1 < Data)
-                    DataAurMenos1 = Data;
+                UltimoDiaMesAnterior = new DateTime(UltimaData.Year, UltimaData.Month, 1).AddDays(-1);
+                if (UltimoDiaMesAnterior < Data)
+                    UltimoDiaMesAnterior = Data;
 
-                UltimaData = DataAurMenos1;
+                UltimaData = UltimoDiaMesAnterior;
             }
 
 
-            Mes = DateTime.DaysInMonth(DataAux.Year, DataAux.Month);
+            DiasMes = DateTime.DaysInMonth(DataAux.Year, DataAux.Month);
 
             // Same one-month shift for the capped date returned as the schedule end.
-            if (DataAux.Day < Mes)
+            if (DataAux.Day < DiasMes)
             {
-                DataAurMenos1 = new DateTime(DataAux.Year, DataAux.Month, 1).AddDays(-1);
-                if (DataAurMenos1 < Data)
-                    DataAurMenos1 = Data;
+                UltimoDiaMesAnterior = new DateTime(DataAux.Year, DataAux.Month, 1).AddDays(-1);
+                if (UltimoDiaMesAnterior < Data)
+                    UltimoDiaMesAnterior = Data;
 
-                return DataAurMenos1;
+                return UltimoDiaMesAnterior;
             }
             else
                 return DataAux;
@@ -129,14 +129,14 @@ namespace Amortizacoes.Services
             // Gives 0 only for the row on a mid-month start date. Otherwise the start month counts
             // in full: 15 Mar to 31 Mar is 1, 31 Mar to 31 Mar is 1, and 15 Mar to 28 Feb of the
             // next year is 12.
-            int Mes = DateTime.DaysInMonth(DataInicial.Year, DataInicial.Month);
-            if ((DataInicial == DataFinal) && (DataInicial.Day < Mes))
+            int DiasMes = DateTime.DaysInMonth(DataInicial.Year, DataInicial.Month);
+            if ((DataInicial == DataFinal) && (DataInicial.Day < DiasMes))
                 return 0;
             else
             {
                 int Meses = GetDifMesesData(DataInicial, DataFinal);
 
-                if (Mes >= DataInicial.Day)
+                if (DiasMes >= DataInicial.Day)
                     Meses += 1;
 
                 return Meses;
@@ -302,12 +302,12 @@ namespace Amortizacoes.Services
         {
             // GetDataFinal fills this through ref with the end of life. MinValue is only a
             // placeholder until then.
-            DateTime DataMinZero = DateTime.MinValue;
+            DateTime UltimaData = DateTime.MinValue;
 
             //vou buscar a data da atual (data de compra do ativo)
             //e somo o numero de anos para ter as varias amortizações e aumentar o mes da minima se este
             //for o ultimo dia 
-            DateTime DataMax = GetDataFinal(Inv, AmortInicial.Data, AmortInicial.VidaUtil, DataFinalAmortizacao, ref DataMinZero);
+            DateTime DataMax = GetDataFinal(Inv, AmortInicial.Data, AmortInicial.VidaUtil, DataFinalAmortizacao, ref UltimaData);
 
             int Dif = GetDifMesesData(AmortInicial.Data, DataMax) + 0;
 
@@ -397,7 +397,7 @@ namespace Amortizacoes.Services
                 bool LinhaFinalTratada = false;
 
                 //apanha as situações em que atinge a data final
-                if ((Amort.Data >= DataMax) || (Amort.Data == DataMinZero))
+                if ((Amort.Data >= DataMax) || (Amort.Data == UltimaData))
                 {
                     // Reaching the capped end or the natural end of life stops the loop, and the
                     // row is moved to DataMax.
@@ -417,7 +417,7 @@ namespace Amortizacoes.Services
                     else
                     {
                         //é processado um amortizado total caso o ultimo dia da data final seja menor que o dia final do calculo da amort
-                        if (Amort.Data == DataMinZero)
+                        if (Amort.Data == UltimaData)
                         {
                             // Amort.Data now equals DataMax, so this path runs only when the
                             // schedule ends at the natural end of life. A schedule cut by

@@ -309,12 +309,9 @@ namespace Amortizacoes.Services
             //for o ultimo dia 
             DateTime DataMax = GetDataFinal(Inv, AmortInicial.Data, AmortInicial.VidaUtil, DataFinalAmortizacao, ref UltimaData);
 
-            int Dif = GetDifMesesData(AmortInicial.Data, DataMax) + 0;
-
             List<Amortizacao> LstAux = new List<Amortizacao>();
 
             //processa a amortização
-            int i = 0;
             bool Fim = false;
 
             AmortInicial.ValorBruto = Arrendonda2casas(AmortInicial.ValorBruto);
@@ -343,20 +340,16 @@ namespace Amortizacoes.Services
                 Amort.TipoVisivel = Amort.Tipo;
                 Amort.ValorVariacao = AmortInicial.ValorVariacao;
 
-                DateTime DataAux = AmortInicial.Data;
-
                 // The first row sits on the segment start date. Each later row sits on the month
                 // end after the previous one.
                 if (LstAux.Count == 0)
                 {
                     Amort.Data = AmortInicial.Data;
-                    DataAux = AmortInicial.Data;
                 }
                 else
                 {
                     AmortUlt = LstAux.LastOrDefault();
                     Amort.Data = GetProximaData(AmortUlt.Data);
-                    DataAux = AmortUlt.Data;
 
                     // Rounds the previous row, already in LstAux, in place.
                     AmortUlt.ValorLiquido = Arrendonda2casas(AmortUlt.ValorLiquido);
@@ -484,19 +477,12 @@ namespace Amortizacoes.Services
                 if (Arrendonda2casas(Amort.ValorLiquido) <= 0)
                     Fim = true;
 
-                //segurança
-                i = i + 1;
-
 				// A schedule fully depreciated before the write-off date still gets a closing
 				// write-off row. It carries the last row's values and is dated on the write-off.
 				if (Fim && TemAbate)
 				{
-					AmortUlt = Amort;
-					if (AmortUlt != null)
-					{
-						if (AmortUlt.Tipo != "Abate")
-							LstAux.Add(CreateLinhaAbate(Amort, AmortUlt, Inv.Abate.Data, Inv.Abate.CodTipoAbate));
-					}
+					if (Amort.Tipo != "Abate")
+						LstAux.Add(CreateLinhaAbate(Amort, Amort, Inv.Abate.Data, Inv.Abate.CodTipoAbate));
 				}
             }
 

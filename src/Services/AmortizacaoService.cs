@@ -422,7 +422,7 @@ namespace Amortizacoes.Services
                                 //é preciso calcular para pecebendo se sobrou alguma coisa 
                                 //ou seja se não foi possivel amortizar tudo e colocar no ultimo valor
                                 //de amortização aqueles pers deixados
-                                decimal NovoValorRestante = Arrendonda2casas(Arrendonda2casas(ValorBrutoAtual - Amort.ValorAmortizacaoAcumulada));
+                                decimal NovoValorRestante = Arrendonda2casas(ValorBrutoAtual - Amort.ValorAmortizacaoAcumulada);
                                 Amort.ValorAmortizacao = Amort.ValorAmortizacao + NovoValorRestante;
                                 Amort.ValorAmortizacaoAcumulada = ValorBrutoAtual;
                                 Amort.ValorLiquido = Arrendonda2casas(ValorBrutoAtual - Amort.ValorAmortizacaoAcumulada);
@@ -456,7 +456,7 @@ namespace Amortizacoes.Services
                     // Example: 1000 at 33.33 per year charges 27.78 a month. Month 36 would reach
                     // 1000.08, so the remainder of -0.08 cuts the last charge to 27.70 and net
                     // ends at 0.
-                    decimal NovoValorRestante = Arrendonda2casas(Arrendonda2casas(ValorBrutoAtual - Amort.ValorAmortizacaoAcumulada));
+                    decimal NovoValorRestante = Arrendonda2casas(ValorBrutoAtual - Amort.ValorAmortizacaoAcumulada);
                     if (NovoValorRestante <= 0)
                     {//passou para negativo ou atingiu a amortização total
                         Amort.ValorAmortizacao = Amort.ValorAmortizacao + NovoValorRestante;
@@ -685,9 +685,9 @@ namespace Amortizacoes.Services
             // 2.00499999999 gives 2.01 and -2.00499999999 gives -2.01. Values already at
             // NumeroCasas places are unchanged, so repeated rounding is harmless.
             if (Valor < 0)
-                return Math.Round(Valor - (decimal)0.0000000001, NumeroCasas, MidpointRounding.AwayFromZero);
+                return Math.Round(Valor - 0.0000000001m, NumeroCasas, MidpointRounding.AwayFromZero);
             else
-                return Math.Round(Valor + (decimal)0.0000000001, NumeroCasas, MidpointRounding.AwayFromZero);
+                return Math.Round(Valor + 0.0000000001m, NumeroCasas, MidpointRounding.AwayFromZero);
         }
 
         //-------------------------------------------------------
